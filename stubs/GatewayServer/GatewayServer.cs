@@ -9,7 +9,8 @@ using ServiceGateway.ServiceReference;
 
 namespace GatewayServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's WCF sends a plain FaultException's message only when exception details are included.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class GatewayService : IGatewayService
     {
         private static Dictionary<string, List<byte[]>> proveedores = new Dictionary<string, List<byte[]>>();
