@@ -41,12 +41,6 @@ namespace KNmPnepsBD.Tests
             return Conecta(usuario, out resultado, out datos, out error);
         }
 
-        private void ReiniciaServidor()
-        {
-            host.Abort();
-            host = GatewayService.Abrir(servidor, Servicio);
-        }
-
         [Fact]
         public void ProgramLogin_DevuelveElUsuario_YRechazaElUsuarioVacio()
         {
@@ -126,7 +120,8 @@ namespace KNmPnepsBD.Tests
             object owner = null, parametros = "", datos;
             kactus.AS_ApplyUpdates("Vacaciones", new byte[] { 7 }, 0, out errores, ref owner);
 
-            ReiniciaServidor();
+            host.Abort();
+            host = GatewayService.Abrir(servidor, Servicio);
 
             Assert.Equal(new byte[] { 7 }, kactus.AS_GetRecords("Vacaciones", 0, out registros, 0, "", ref parametros, ref owner));
             Assert.Throws<COMException>(() => sinReintento.Generic(new object[] { "x" }, out datos));
