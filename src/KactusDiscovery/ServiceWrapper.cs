@@ -8,7 +8,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string server, string service)
         {
-            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + "/" + service));
+            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + server + "/" + service));
         }
 
         public T Channel

@@ -26,7 +26,7 @@ namespace GatewayServer
         public static ServiceHost Abrir(string server, string service)
         {
             ServiceHost host = new ServiceHost(typeof(GatewayService));
-            host.AddServiceEndpoint(typeof(IGatewayService), new NetTcpBinding(SecurityMode.None), "net.tcp://" + server + "/" + service);
+            host.AddServiceEndpoint(typeof(IGatewayService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://" + server + "/" + service);
             host.Open();
             return host;
         }
