@@ -263,13 +263,13 @@ namespace KNmPnepsBD
             {
                 p_data_out = 0;
                 p_txtError = comexc.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException texc)
             {
                 p_data_out = 0;
                 p_txtError = texc.Message;
-                return 0;
+                return 1;
             }
             catch (Exception exc)
             {

@@ -116,8 +116,10 @@ namespace KNmPnepsBD.Tests
             KNmPneps kactus = Conecta("admin");
             KNmPneps sinReintento = Conecta("admin");
             KNmPneps rechazado = Conecta("");
+            KNmPneps sinSesion = Conecta("admin");
             int errores, registros;
             object owner = null, parametros = "", datos;
+            string error;
             kactus.AS_ApplyUpdates("Vacaciones", new byte[] { 7 }, 0, out errores, ref owner);
 
             host.Abort();
@@ -126,6 +128,7 @@ namespace KNmPnepsBD.Tests
             Assert.Equal(new byte[] { 7 }, kactus.AS_GetRecords("Vacaciones", 0, out registros, 0, "", ref parametros, ref owner));
             Assert.Throws<COMException>(() => sinReintento.Generic(new object[] { "x" }, out datos));
             Assert.Equal("Usuario requerido", Assert.Throws<COMException>(() => rechazado.AS_GetRecords("Vacaciones", 0, out registros, 0, "", ref parametros, ref owner)).Message);
+            Assert.Equal(1, sinSesion.ProgramLogin(new object[] { "admin" }, out datos, out error));
         }
 
         [Fact]
