@@ -7,7 +7,7 @@ namespace KNmPnepsBD
     [GuidAttribute("418CE220-5EE1-4C37-814A-2CF490D21446")]
     public interface IKNmPneps
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

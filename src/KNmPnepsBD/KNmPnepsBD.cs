@@ -13,7 +13,7 @@ namespace KNmPnepsBD
     {
         private IGatewayService com;
         private object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_server, g_service;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #region  Inicialización server
@@ -23,17 +23,17 @@ namespace KNmPnepsBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
 
-            KactusDiscovery.ServiceWrapper<IGatewayService> wrapp = new KactusDiscovery.ServiceWrapper<IGatewayService>(valueA, valueB);
+            KactusDiscovery.ServiceWrapper<IGatewayService> wrapp = new KactusDiscovery.ServiceWrapper<IGatewayService>(server, service);
             com = wrapp.Channel;
         }
 
