@@ -33,8 +33,7 @@ namespace KNmPnepsBD
             g_server = server;
             g_service = service;
 
-            KactusDiscovery.ServiceWrapper<IGatewayService> wrapp = new KactusDiscovery.ServiceWrapper<IGatewayService>(server, service);
-            com = wrapp.Channel;
+            com = new KactusDiscovery.ServiceWrapper<IGatewayService>(server, service).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
