@@ -55,7 +55,7 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 this.InicializaServer();
 
@@ -63,7 +63,7 @@ namespace KNmPnepsBD
 
                 return obj == null ? DBNull.Value : obj;
             }
-            catch (TimeoutException texc)
+            catch (TimeoutException)
             {
                 this.InicializaServer();
 
@@ -94,13 +94,13 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 this.InicializaServer();
                 object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref list_params, ref OwnerData); Params = "";
                 return obj;
             }
-            catch (TimeoutException texc)
+            catch (TimeoutException)
             {
                 this.InicializaServer();
                 object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref list_params, ref OwnerData); Params = "";
@@ -124,7 +124,7 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 this.InicializaServer();
 
@@ -150,7 +150,7 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_GetProviderNames();
@@ -175,7 +175,7 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -200,7 +200,7 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -449,7 +449,7 @@ namespace KNmPnepsBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException comexc)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] pDataIN_AUX = (object[])pDataIN;
@@ -458,7 +458,7 @@ namespace KNmPnepsBD
                 pDataOUT = pDataOUT_AUX;
                 return iResult;
             }
-            catch (TimeoutException texc)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] pDataIN_AUX = (object[])pDataIN;
